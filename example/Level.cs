@@ -46,7 +46,7 @@ public class Level {
         link.AddComponent<EdgeCollider2D>();
         Edge edge = link.AddComponent<Edge>();
         edge.tip = Child(link, "tip").transform;
-        edge.tip.localPosition = new Vector3(1, 0, 0);
+        edge.tip.localPosition = new Vector3(2, 0, 0);
         edge.details = new Transform[3];
         for (int i = 0; i < edge.details.Length; i++) {
             edge.details[i] = Child(link, "Detail " + (i + 1)).transform;

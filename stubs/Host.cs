@@ -210,7 +210,7 @@ namespace StandIn {
                             field.SetValue(component, "");
                         } else if (fieldType.IsArray) {
                             field.SetValue(component, Array.CreateInstance(fieldType.GetElementType(), 0));
-                        } else if (fieldType.IsSerializable && !fieldType.IsAbstract && fieldType.GetConstructor(Type.EmptyTypes) != null) {
+                        } else if (fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsAbstract && fieldType.GetConstructor(Type.EmptyTypes) != null) {
                             field.SetValue(component, Activator.CreateInstance(fieldType));
                         }
                     }
@@ -226,7 +226,7 @@ namespace StandIn {
         private static IEnumerable<FieldInfo> Fields(Type type, bool all) {
             for (; type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType) {
                 foreach (FieldInfo field in type.GetFields(Members)) {
-                    if (all || ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !field.IsInitOnly)) {
+                    if (all || ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly)) {
                         yield return field;
                     }
                 }

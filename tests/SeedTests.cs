@@ -80,9 +80,9 @@ public class SeedTests {
         level.freeSeed.transform.position = new Vector3(1.5f, 2, 0);
         Host.Frame();
         Near(new Vector3(1.5f, 0, 0), link.transform.position);
-        Assert.Equal(2f, link.transform.localScale.x, 3);
+        Assert.Equal(1f, link.transform.localScale.x, 3);
         Assert.Equal(90f, link.transform.rotation.eulerAngles.z, 3);
-        Near(new Vector3(1, 0, 0), link.ec.points[1]);
+        Near(new Vector3(2, 0, 0), link.ec.points[1]);
 
         Object.Destroy(link);
         Host.Frame();
