@@ -100,8 +100,9 @@ public class Level {
         CircleCollider2D collider = island.AddComponent<CircleCollider2D>();
         collider.radius = 1.5f;
         collider.isTrigger = true;
-        Set(island.AddComponent<Island>(), "isAlive", alive);
-        return island.GetComponent<Island>();
+        Island component = island.AddComponent<Island>();
+        Set(component, "isAlive", alive);
+        return component;
     }
 
     public static GameObject Child(GameObject parent, string name) {

@@ -385,7 +385,7 @@ namespace StandIn {
         /// <summary>Colliders taking part in contacts and queries: active, enabled, and on a simulated body if any.</summary>
         internal static IEnumerable<Collider2D> Colliders() {
             return Scene().SelectMany(go => go.GetComponents<Collider2D>())
-                .Where(c => c.enabled && (c.attachedRigidbody == null || c.attachedRigidbody.simulated));
+                .Where(c => c.enabled && (c.attachedRigidbody?.simulated ?? true));
         }
 
         /// <summary>No forces are simulated: only the contacts that start this frame are reported, to both sides.</summary>
@@ -394,11 +394,12 @@ namespace StandIn {
                 body.totalForce = Vector2.zero;
             }
             List<Collider2D> colliders = Colliders().ToList();
+            List<Outline> outlines = colliders.Select(c => c.Shape()).ToList();
             HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++) {
                 for (int j = i + 1; j < colliders.Count; j++) {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if (a.gameObject != b.gameObject && a.Overlaps(b.Shape(out float radius, out bool closed), radius, closed)) {
+                    if (a.gameObject != b.gameObject && outlines[i].Overlaps(outlines[j])) {
                         touching.Add(a.id < b.id ? (a, b) : (b, a));
                     }
                 }

@@ -32,15 +32,28 @@ namespace UnityEngine {
 
         public Rigidbody2D attachedRigidbody { get { return this.GetComponent<Rigidbody2D>(); } }
 
-        /// <summary>World points of the outline (one for a circle), the radius around them, and whether they close a polygon.</summary>
-        internal abstract Vector2[] Shape(out float radius, out bool closed);
+        /// <summary>The collider's outline in world space.</summary>
+        internal abstract Outline Shape();
+    }
 
-        internal bool Overlaps(Vector2[] other, float otherRadius, bool otherClosed) {
-            Vector2[] mine = this.Shape(out float radius, out bool closed);
-            if ((closed && Inside(mine, other[0])) || (otherClosed && Inside(other, mine[0]))) {
+    /// <summary>World points (one for a circle), the radius around them, and whether they close a polygon.</summary>
+    internal readonly struct Outline {
+        private readonly Vector2[] points;
+        private readonly float radius;
+        private readonly bool closed;
+
+        public Outline(Vector2[] points, float radius, bool closed) {
+            this.points = points;
+            this.radius = radius;
+            this.closed = closed;
+        }
+
+        public bool Overlaps(Outline other) {
+            if ((this.closed && Inside(this.points, other.points[0])) || (other.closed && Inside(other.points, this.points[0]))) {
                 return true;
             }
-            return Segments(mine, closed).Any(a => Segments(other, otherClosed).Any(b => Distance(a, b) <= radius + otherRadius));
+            float reach = this.radius + other.radius;
+            return Segments(this.points, this.closed).Any(a => Segments(other.points, other.closed).Any(b => Distance(a, b) <= reach));
         }
 
         private static IEnumerable<(Vector2, Vector2)> Segments(Vector2[] points, bool closed) {
@@ -89,22 +102,18 @@ namespace UnityEngine {
     public class CircleCollider2D : Collider2D {
         public float radius = 0.5f;
 
-        internal override Vector2[] Shape(out float radius, out bool closed) {
-            radius = this.radius;
-            closed = false;
-            return new Vector2[] { this.transform.position };
+        internal override Outline Shape() {
+            return new Outline(new Vector2[] { this.transform.position }, this.radius, false);
         }
     }
 
     public class BoxCollider2D : Collider2D {
         public Vector2 size = new Vector2(1, 1);
 
-        internal override Vector2[] Shape(out float radius, out bool closed) {
-            radius = 0;
-            closed = true;
+        internal override Outline Shape() {
             float x = this.size.x / 2, y = this.size.y / 2;
-            return new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) }
-                .Select(corner => (Vector2)this.transform.TransformPoint(corner)).ToArray();
+            return new Outline(new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) }
+                .Select(corner => (Vector2)this.transform.TransformPoint(corner)).ToArray(), 0, true);
         }
     }
 
@@ -112,10 +121,8 @@ namespace UnityEngine {
         /// <summary>Local points of the edge.</summary>
         public Vector2[] points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
 
-        internal override Vector2[] Shape(out float radius, out bool closed) {
-            radius = 0;
-            closed = false;
-            return this.points.Select(point => (Vector2)this.transform.TransformPoint(point)).ToArray();
+        internal override Outline Shape() {
+            return new Outline(this.points.Select(point => (Vector2)this.transform.TransformPoint(point)).ToArray(), 0, false);
         }
     }
 
@@ -140,7 +147,7 @@ namespace UnityEngine {
                 throw new NotSupportedException("The stand-in answers only a zero-direction raycast.");
             }
             return new RaycastHit2D {
-                collider = Host.Colliders().FirstOrDefault(c => (layerMask & 1 << c.gameObject.layer) != 0 && c.Overlaps(new[] { origin }, 0, false))
+                collider = Host.Colliders().FirstOrDefault(c => (layerMask & 1 << c.gameObject.layer) != 0 && c.Shape().Overlaps(new Outline(new[] { origin }, 0, false)))
             };
         }
     }
