@@ -32,12 +32,12 @@ public class AudioHandler : MonoBehaviour {
         this.isCreaking = true;
 
         // Falls back to a component on the same object when none was assigned in the inspector.
-        this.graphHandler = this.graphHandler ?? this.GetComponent<GraphHandler>();
+        this.graphHandler = this.graphHandler ? this.graphHandler : this.GetComponent<GraphHandler>();
         if (!this.graphHandler) {
             Debug.LogError("Missing graph handler. This script will not work.");
         }
 
-        this.creakingSource = this.creakingSource ?? this.GetComponent<AudioSource>();
+        this.creakingSource = this.creakingSource ? this.creakingSource : this.GetComponent<AudioSource>();
         if (!this.creakingSource) {
             Debug.LogError("Missing audio source to emit creaking sounds. These will not work.");
         }

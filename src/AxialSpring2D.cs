@@ -23,13 +23,18 @@ public class AxialSpring2D : MonoBehaviour
         rb = GetComponent<Rigidbody2D>();
     }
 
-    private void Update()
+    private void FixedUpdate()
     {
         Vector2 global_pos = rb.worldCenterOfMass;
         Vector2 global_fulcrum = transform.TransformPoint(localFulcrum);
         
         Vector2 r = (Vector2)global_fulcrum - global_pos;
         float d = r.magnitude;
+        // Without a lever arm no force can turn the body.
+        if (d == 0)
+        {
+            return;
+        }
         // Perpendicular to r: (x, y) crossed with +z gives (y, -x).
         Vector2 force_dir = Vector3.Cross(r.normalized, new Vector3(0, 0, 1));
         float diff = targetRestAngle - transform.localEulerAngles.z;
@@ -40,7 +45,7 @@ public class AxialSpring2D : MonoBehaviour
         float torque = (Mathf.Deg2Rad) * diff;
 
         // Dividing by the lever arm d makes force times distance equal the spring torque.
-        Vector2 force = Mathf.Min(stiffness * torque - dampening * rb.angularVelocity, max_torque) / d * force_dir;
+        Vector2 force = Mathf.Clamp(stiffness * torque - dampening * rb.angularVelocity, -max_torque, max_torque) / d * force_dir;
         rb.AddForce(force);
 
     }

@@ -44,8 +44,12 @@ public class Island : MonoBehaviour {
     }
 
     System.Collections.IEnumerator WaitBeforeStart(float seconds) {
+        bool startState = this.isAlive;
         yield return new WaitForSeconds(seconds);
-        this.ApplyActivationState();
+        // A change during the delay has already been applied by OnIsActiveChanged.
+        if (this.isAlive == startState) {
+            this.ApplyActivationState();
+        }
     }
 
     /// <summary>

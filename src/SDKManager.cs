@@ -16,7 +16,8 @@ public class SDKManager : MonoBehaviour
     {
         if (instance == null)
         {
-            instance = new SDKManager();
+            // Before its Awake the scene's manager is found; without one, one is made.
+            return FindObjectOfType<SDKManager>() ?? new GameObject("SDKManager").AddComponent<SDKManager>();
         }
         return instance;
     }
@@ -199,8 +200,11 @@ public class SDKManager : MonoBehaviour
 
     public void ShowB()
     {
-        AdShowRequest_Unity(1, 101);
+        AdShowRequest_Unity(1, bannerSlot);
     }
+
+    // The slot the channel registered its banner under.
+    private int bannerSlot = 101;
 
     /// <summary>
     /// Arguments go in this order to the activity method named by Method. limit is always -1 in the
@@ -208,6 +212,8 @@ public class SDKManager : MonoBehaviour
     /// </summary>
     void InitializeAds(string Method, string adId, string openId, int param, int limit)
     {
+        if (Method == "initBanner")
+            bannerSlot = param;
         ao.Call(Method, adId, openId, param, limit);
     }
 
@@ -246,8 +252,8 @@ public class SDKManager : MonoBehaviour
                     {
                         if(symbol != "233")
                         {
-                            // Banner 101 is closed before any interstitial is shown.
-                            javaobj.Call("closeBanner", 101);
+                            // The banner is closed before any interstitial is shown.
+                            javaobj.Call("closeBanner", bannerSlot);
                             javaobj.Call("showInterstitialAd", param);
                         }
                     }

@@ -52,8 +52,8 @@ public class VirtualCameraChooser : MonoBehaviour {
             }
             StartObservingAssociation(association);
         }
-        // The first association whose island is already alive picks the starting camera.
-        var defaultCamera = islandToCameraActivations.Where(i2c => i2c.Island.IsAlive).Select(i2c => i2c.Camera).FirstOrDefault();    
+        // The first complete association whose island is already alive picks the starting camera.
+        var defaultCamera = islandToCameraActivations.Where(i2c => i2c.Island && i2c.Camera && i2c.Island.IsAlive).Select(i2c => i2c.Camera).FirstOrDefault();    
         if (defaultCamera)
             ActivateCamera(defaultCamera);
     }

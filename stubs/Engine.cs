@@ -10,6 +10,7 @@ namespace UnityEngine {
     public static class Time {
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
+        public static float fixedDeltaTime = 0.02f;
     }
 
     public enum KeyCode { None = 0, Escape = 27, Space = 32 }

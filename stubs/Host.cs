@@ -1,6 +1,6 @@
 // Stand-in for the Unity player, the host that the game's scripts run in: it keeps the scene, steps the
-// player loop one frame at a time (Awake, Start, 2D contacts, Update, Invoke, coroutines, Destroy, scene
-// loads), takes the player's mouse and keys, and records what the engine and the Android side were asked.
+// player loop one frame at a time (Awake, Start, FixedUpdate, 2D contacts, Update, Invoke, coroutines, Destroy,
+// scene loads), takes the player's mouse and keys, and records what the engine and the Android side were asked.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,6 +32,7 @@ namespace StandIn {
         private static readonly List<Invocation> invocations = new List<Invocation>();
         private static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
         private static int activeScene, pendingScene = -1, frame;
+        private static float nextStep;
         private static readonly bool[] held = new bool[3], wasHeld = new bool[3];
         internal static readonly bool[] down = new bool[3], up = new bool[3];
         private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
@@ -75,6 +76,7 @@ namespace StandIn {
             frame = 0;
             Time.time = 0;
             Time.deltaTime = 0;
+            nextStep = 0;
             HasQuit = false;
             MousePosition = Vector3.zero;
             Application.platform = RuntimePlatform.LinuxPlayer;
@@ -114,6 +116,18 @@ namespace StandIn {
                 if (!behaviour.started && Running(behaviour)) {
                     behaviour.started = true;
                     Send(behaviour, "Start");
+                }
+            }
+            // Physics steps every Time.fixedDeltaTime until it catches up with the frame: FixedUpdate,
+            // then a step that takes the forces added since the last one.
+            for (; nextStep <= Time.time; nextStep += Time.fixedDeltaTime) {
+                foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>()) {
+                    body.totalForce = Vector2.zero;
+                }
+                foreach (MonoBehaviour behaviour in behaviours) {
+                    if (behaviour.started && Running(behaviour)) {
+                        Send(behaviour, "FixedUpdate");
+                    }
                 }
             }
             StepPhysics();
@@ -390,9 +404,6 @@ namespace StandIn {
 
         /// <summary>No forces are simulated: only the contacts that start this frame are reported, to both sides.</summary>
         private static void StepPhysics() {
-            foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>()) {
-                body.totalForce = Vector2.zero;
-            }
             List<Collider2D> colliders = Colliders().ToList();
             List<Outline> outlines = colliders.Select(c => c.Shape()).ToList();
             HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();

@@ -37,6 +37,7 @@ namespace UnityEngine {
         public static T[] FindObjectsOfType<T>() where T : Object {
             return Host.Scene().SelectMany(go => go.GetComponents<T>()).ToArray();
         }
+        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
     }
 
     public class MissingReferenceException : Exception {

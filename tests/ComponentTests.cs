@@ -27,6 +27,9 @@ public class ComponentTests {
         Level level = Level.Build();
         VirtualCameraChooser chooser = Cameras(level, out CinemachineVirtualCamera startCamera);
         CinemachineVirtualCamera finalCamera = Make<CinemachineVirtualCamera>("Final Camera", Vector3.zero);
+        VirtualCameraChooser.IslandToCameraAssociation unassigned = new VirtualCameraChooser.IslandToCameraAssociation(level.finalIsland, finalCamera);
+        Level.Set(unassigned, "island", null);
+        ((List<VirtualCameraChooser.IslandToCameraAssociation>)chooser.IslandToCameraActivations).Insert(0, unassigned);
         Host.Run(0.1f);
         Assert.Same(startCamera, CinemachineVirtualCamera.Live);
         chooser.AddIslandActivation(level.finalIsland, finalCamera);
@@ -92,6 +95,15 @@ public class ComponentTests {
         plant.max_torque = 1;
         Host.Frame();
         Assert.Equal(1, body.totalForce.magnitude, 3);
+
+        // One force a physics step, whatever the frame rate; none without a lever arm.
+        Host.Frame(0.005f);
+        Host.Frame(0.005f);
+        Host.Frame(0.005f);
+        Assert.Equal(1, body.totalForce.magnitude, 3);
+        plant.localFulcrum = Vector2.zero;
+        Host.Frame(0.02f);
+        Assert.Equal(Vector2.zero, body.totalForce);
     }
 
     [Fact]

@@ -132,6 +132,11 @@ public class LevelFlowTests {
 
         Start("Level1", "爱奇艺");
         Assert.Equal("login()", Host.ActivityCalls.Last());
+
+        Level level = Start("Level1", "锤子");
+        Host.Run(1.5f);
+        level.sdk.AdShowRequest_Unity(3, 1001);
+        Assert.Equal(new[] { "showBanner(201)", "closeBanner(201)", "showInterstitialAd(1001)" }, Host.ActivityCalls.Skip(4));
     }
 
     [Theory]
@@ -157,6 +162,21 @@ public class LevelFlowTests {
         Assert.False(second);
         Assert.True(level.sdk);
         Assert.Same(level.sdk, SDKManager.GetInstance());
+
+        Host.Reset(Level.Scenes, 1);
+        GameObject scene = new GameObject("SDK");
+        scene.SetActive(false);
+        SdkUser user = scene.AddComponent<SdkUser>();
+        SDKManager sdk = scene.AddComponent<SDKManager>();
+        scene.SetActive(true);
+        Assert.Same(sdk, user.found);
+        Assert.Same(sdk, SDKManager.GetInstance());
+    }
+
+    /// <summary>Asks for the SDK manager in its Awake, before the manager's own Awake.</summary>
+    private class SdkUser : MonoBehaviour {
+        public SDKManager found;
+        private void Awake() { this.found = SDKManager.GetInstance(); }
     }
 
     [Fact]

@@ -118,6 +118,13 @@ public class SeedTests {
         Assert.True(level.endPanel.activeSelf);
         Assert.Equal(Node.StateEnum.Ready, lost.CurrentState);
         Near(new Vector3(5, -2, 0), lost.transform.position);
+
+        // Blooming within the two-second start delay counts and offsets once.
+        level = Level.Build();
+        Level.Drag(level.freeSeed, new Vector2(3, 0));
+        Host.Run(2.5f);
+        Assert.Equal(2, level.graphHandler.islandCount);
+        Assert.Equal(6, level.vegetation.GetComponent<SpriteRenderer>().sortingOrder);
     }
 
     [Fact]
