@@ -59,15 +59,14 @@ public class Edge : MonoBehaviour {
 
         // The tip's local x is the sprite's unscaled length; e.g. tip at 2 and seeds 6 apart give
         // an x scale of 3.
-        var tipDIstance = tip.localPosition.x;
+        var tipDistance = tip.localPosition.x;
 
         var length = (node1.transform.position - node2.transform.position).magnitude;
-        var scaleFactor = length / tipDIstance;
+        var scaleFactor = length / tipDistance;
         transform.localScale = new Vector3(scaleFactor, 1, 1);
 
         Vector3 dir = (node2.transform.position - node1.transform.position).normalized;
-        Quaternion rot = Quaternion.FromToRotation(Vector3.right, dir);
-        transform.rotation = rot;
+        transform.rotation = Quaternion.FromToRotation(Vector3.right, dir);
 
         // Collider points are given in local space, so they are converted back from world
         // positions.
