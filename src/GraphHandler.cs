@@ -75,8 +75,7 @@ public class GraphHandler : MonoBehaviour {
         tempLines = new List<KeyValuePair<Node, Edge>>();
 
         // Requires a GameCanvas object with a Skip child holding a Button.
-        Transform tf_skip = GameObject.Find("GameCanvas").transform.Find("Skip");
-        tf_skip.GetComponent<Button>().onClick.AddListener(Skip);
+        GameObject.Find("GameCanvas").transform.Find("Skip").GetComponent<Button>().onClick.AddListener(Skip);
 
     }
 
