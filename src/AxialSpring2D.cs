@@ -28,7 +28,7 @@ public class AxialSpring2D : MonoBehaviour
         Vector2 global_pos = rb.worldCenterOfMass;
         Vector2 global_fulcrum = transform.TransformPoint(localFulcrum);
         
-        Vector2 r = (Vector2)global_fulcrum - global_pos;
+        Vector2 r = global_fulcrum - global_pos;
         float d = r.magnitude;
         // Without a lever arm no force can turn the body.
         if (d == 0)
@@ -36,7 +36,7 @@ public class AxialSpring2D : MonoBehaviour
             return;
         }
         // Perpendicular to r: (x, y) crossed with +z gives (y, -x).
-        Vector2 force_dir = Vector3.Cross(r.normalized, new Vector3(0, 0, 1));
+        Vector2 force_dir = Vector3.Cross(r.normalized, Vector3.forward);
         float diff = targetRestAngle - transform.localEulerAngles.z;
         // Wraps the difference into the shortest turn, e.g. target 0 at angle 350 gives -350, then
         // (190 % 360) - 180 = 10.
