@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = System.Object;
-using static System.Linq.Enumerable;
 using static UnityEngine.GameObject;
 
 public class SDKManager : MonoBehaviour
